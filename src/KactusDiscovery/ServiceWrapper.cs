@@ -1,0 +1,21 @@
+namespace KactusDiscovery
+{
+    using System.ServiceModel;
+
+    /// <summary>
+    /// Creates a channel of contract T to the service named valueB on the server valueA (host:port).
+    /// NetTcpBinding gives the session that the contract requires.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            KnownTypesBehavior.Aplicar(factory.Endpoint);
+            Channel = factory.CreateChannel();
+        }
+    }
+}
