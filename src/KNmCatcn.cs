@@ -87,14 +87,10 @@ namespace KNmCatcnBD
 				else
 					return Resultado;		
 			}
-			catch (System.TimeoutException)
+			catch (System.TimeoutException t)
 			{
-				InicializaServer();
-				Resultado=com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (Resultado==null)
-					return System.DBNull.Value;
-				else
-					return Resultado;		
+				// The server may already have applied the delta, so it is not sent again.
+				throw new COMException(t.GetType().FullName + Message);
 			}
 			catch (Exception ex)
 			{
@@ -541,14 +537,10 @@ namespace KNmCatcnBD
                 pDataOUT = pData;
                 return lnRetorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException t)
             {
-                InicializaServer();
-                Object[] Params = (Object[])pDataIN;
-                Object[] pData;
-                int lnRetorno = com.EjecutarSQL(Params, out pData, out pStError);
-                pDataOUT = pData;
-                return lnRetorno;
+                // The server may already have run the statement, so it is not run again.
+                throw new COMException(t.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

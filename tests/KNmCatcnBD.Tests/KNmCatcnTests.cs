@@ -4,8 +4,10 @@ namespace KNmCatcnBD.Tests
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
+    using System.Reflection;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
+    using System.Threading;
     using KNmCatcnServer;
     using Xunit;
 
@@ -51,6 +53,41 @@ namespace KNmCatcnBD.Tests
             host = KNmCatcnWCF.Abrir(puerto, "Empleados");
         }
 
+        /// <summary>
+        /// Keeps each line the server prints and then holds its answer for two seconds.
+        /// </summary>
+        class RegistroLento : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                Thread.Sleep(2000);
+            }
+        }
+
+        /// <summary>
+        /// Runs the call while the server answers after the bridge's channel has given up waiting,
+        /// and counts the times the server received the operation.
+        /// </summary>
+        int VecesTrasDemora(string operacion, Action llamada)
+        {
+            ((IContextChannel)typeof(KNmCatcn).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(bridge)).OperationTimeout = TimeSpan.FromSeconds(1);
+            RegistroLento registro = new RegistroLento();
+            TextWriter consola = Console.Out;
+            Console.SetOut(registro);
+            try
+            {
+                COMException ex = Assert.Throws<COMException>(llamada);
+                Assert.EndsWith(Inactividad, ex.Message);
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            return registro.ToString().Split(new[] { operacion + " " }, StringSplitOptions.None).Length - 1;
+        }
+
         [Fact]
         public void ProgramLogin_ReturnsTheUserOrTheServersError()
         {
@@ -77,13 +114,14 @@ namespace KNmCatcnBD.Tests
         }
 
         [Fact]
-        public void AS_ApplyUpdates_GivesDBNullForNothing()
+        public void AS_ApplyUpdates_GivesDBNullForNothingAndIsNotResentAfterATimeout()
         {
             Login();
             int errores;
             object ownerData = null;
             Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("Empleados", "delta", 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
+            Assert.Equal(1, VecesTrasDemora("AS_ApplyUpdates", () => bridge.AS_ApplyUpdates("Empleados", "delta", 0, out errores, ref ownerData)));
         }
 
         [Fact]
@@ -137,6 +175,7 @@ namespace KNmCatcnBD.Tests
             Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             Assert.Equal(new object[] { "SELECT 1" }, salida);
             Assert.Equal("", error);
+            Assert.Equal(1, VecesTrasDemora("EjecutarSQL", () => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error)));
         }
 
         [Fact]
