@@ -295,12 +295,14 @@ namespace KNmCatcnBD
 
         /// <summary>
         /// Stores the endpoint values so InicializaServer can rebuild the channel after a failure.
-        /// Calling this again replaces the current channel.
+        /// Calling this again aborts the current channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com =
                 new ServiceWrapper<ServiceReference.IKNmCatcnWCF>(valueA, valueB).Channel;
         }
