@@ -11,7 +11,7 @@ namespace KNmCatcnBD
     [ComVisible(true)]
     public interface IServiceBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -40,8 +40,8 @@ namespace KNmCatcnBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_servicio;
 
         /// <summary>
         /// Rebuilds the channel from the last endpoint values and replays the last login input,
@@ -52,7 +52,7 @@ namespace KNmCatcnBD
         {
             // This must run before the login, since ProgramLogin sends over the channel that
             // Set_Appserver creates.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             // A dropped connection or timeout during this replayed login makes ProgramLogin return
             // 0 rather than throw, so the retry that follows goes out on the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -297,14 +297,14 @@ namespace KNmCatcnBD
         /// Stores the endpoint values so InicializaServer can rebuild the channel after a failure.
         /// Calling this again aborts the current channel and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
             if (com != null)
                 ((IClientChannel)com).Abort();
             com =
-                new ServiceWrapper<ServiceReference.IKNmCatcnWCF>(valueA, valueB).Channel;
+                new ServiceWrapper<ServiceReference.IKNmCatcnWCF>(pStServidor, pStServicio).Channel;
         }
 
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError)
