@@ -390,8 +390,7 @@ namespace KNmCatcnBD
         {
             try
             {
-                System.DateTime ldtFechaServidor = com.BuscarFechaServidor();
-                return ldtFechaServidor;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException f)
             {
@@ -468,8 +467,7 @@ namespace KNmCatcnBD
             try
             {
                 Object[] Params = (Object[])pDataIN;
-                int lnRetorno = com.GenerarRMT(Params);
-                return lnRetorno;
+                return com.GenerarRMT(Params);
             }
             catch (System.ServiceModel.FaultException f)
             {
