@@ -29,7 +29,7 @@ namespace KNmCatcnBD
         /// This is the text the user sees when a call fails on timeout or a lost connection and is
         /// not retried.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         ServiceReference.IKNmCatcnWCF com = null;
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace KNmCatcnBD
 			catch (System.TimeoutException t)
 			{
 				// The server may already have applied the delta, so it is not sent again.
-				throw new COMException(t.GetType().FullName + Message);
+				throw new COMException(t.GetType().FullName + MensajeInactividad);
 			}
 			catch (Exception ex)
 			{
@@ -185,7 +185,7 @@ namespace KNmCatcnBD
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -210,7 +210,7 @@ namespace KNmCatcnBD
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -235,7 +235,7 @@ namespace KNmCatcnBD
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace KNmCatcnBD
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -285,7 +285,7 @@ namespace KNmCatcnBD
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -374,11 +374,11 @@ namespace KNmCatcnBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -400,11 +400,11 @@ namespace KNmCatcnBD
             {
                 // From this member onward the type name and the message are separated by two
                 // spaces.
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -424,11 +424,11 @@ namespace KNmCatcnBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -451,11 +451,11 @@ namespace KNmCatcnBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -475,11 +475,11 @@ namespace KNmCatcnBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -499,11 +499,11 @@ namespace KNmCatcnBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -540,7 +540,7 @@ namespace KNmCatcnBD
             catch (System.TimeoutException t)
             {
                 // The server may already have run the statement, so it is not run again.
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
